@@ -1,0 +1,13 @@
+using Xamarin.Forms.Xaml;
+
+namespace com.draravo.mobile.gastracker.Views {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class DeliveriesView : global::Xamarin.Forms.ContentPage {
+        
+        public DeliveriesView() {
+            // InitializeComponent also sets BindingContext from ViewModelLocator, as declared in
+            // XAML.
+            this.InitializeComponent();
+        }
+    }
+}
