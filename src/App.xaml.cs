@@ -1,7 +1,10 @@
 namespace com.draravo.mobile.gastracker
 {
+	using System.IO;
 	using com.draravo.mobile.gastracker.Services.Interfaces;
 	using com.draravo.mobile.gastracker.ViewModels;
+	using com.draravo.mobile.gastracker.Views;
+	using Xamarin.Essentials;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 
@@ -12,6 +15,21 @@ namespace com.draravo.mobile.gastracker
 		public App()
 		{
 			this.InitializeComponent();
+
+			// Creates the data folder before logging is configured.
+			if (!Directory.Exists(FileSystem.AppDataDirectory))
+			{
+				Directory.CreateDirectory(FileSystem.AppDataDirectory);
+			}
+
+			// Fast renderers are enabled only on Android versions below major 9; other platforms
+			// and newer Android keep the default renderers.
+			if (DeviceInfo.Platform == DevicePlatform.Android && DeviceInfo.Version.Major < 9)
+				Device.SetFlags(new[] { "FastRenderers_Experimental" });
+
+			NLogger.Configure();
+
+			MainPage = new MainView();
 		}
 
 		protected override async void OnStart()
@@ -28,11 +46,14 @@ namespace com.draravo.mobile.gastracker
 
 		protected override void OnSleep()
 		{
+			base.OnSleep();
 		}
 
 		protected override void OnResume()
 		{
 			base.OnResume();
+			// Resuming rebuilds the main page, discarding its previous state.
+			MainPage = new MainView();
 		}
 	}
 }

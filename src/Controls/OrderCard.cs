@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using com.draravo.mobile.gastracker.Accustar.Models;
 using com.draravo.mobile.gastracker.Resources;
 using com.draravo.mobile.gastracker.Util;

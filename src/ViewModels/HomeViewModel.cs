@@ -97,9 +97,6 @@ namespace com.draravo.mobile.gastracker.ViewModels
 
         public Command ShowOrderDetailsCommand { get; set; }
 
-        /// <summary>
-        /// This command is never assigned in the constructor, so it stays null.
-        /// </summary>
         public Command ItemAppearingCommand { get; set; }
 
         #endregion
@@ -116,6 +113,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
             ShowSignatureCommand = new Command(async(o) => await OnShowSignatureCommand(o as UserOrderHistory));
             ShowMapCommand = new Command(async (o) => await OnShowMapCommand(o as UserOrderHistory));
             ShowOrderDetailsCommand = new Command(async (o) => await OnShowOrderDetailsCommand(o as UserOrderHistory));
+            ItemAppearingCommand = new Command(async (o) => await OnItemAppearingCommand(o as UserOrderHistory));
         }
         #endregion
 

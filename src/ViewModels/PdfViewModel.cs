@@ -67,7 +67,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
             catch (Exception ex)
             {
                 // Failures while loading are handled here and not rethrown to InitializeAsync.
-                await ExceptionHandler(ex);
+                await ExceptionHandler(ex, true);
             }
             finally
             {

@@ -1,0 +1,8 @@
+namespace com.draravo.mobile.gastracker.Enums
+{
+    public enum MapMarkerTypes
+    {
+        Default,
+        Truck
+    }
+}

@@ -1,0 +1,7 @@
+namespace com.draravo.mobile.gastracker.Enums
+{
+    public enum UserOrderHistoryTypes
+    {
+        Latest
+    }
+}
