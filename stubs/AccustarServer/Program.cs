@@ -20,6 +20,7 @@ public static class AccustarServer
         builder.Services.ConfigureHttpJsonOptions(o => o.SerializerOptions.PropertyNamingPolicy = null);
         var store = Store.Load(Path.Combine(AppContext.BaseDirectory, "data.json"),
             TimeSpan.FromSeconds(builder.Configuration.GetValue("AccessTokenSeconds", 1800)));
+        builder.Services.AddSingleton(store);
 
         var app = builder.Build();
         app.Use(async (context, next) =>
@@ -294,8 +295,15 @@ public class Store
         }
     }
 
-    public void SendMail(string to, string subject, string body) =>
-        Console.WriteLine($"[mail] To: {to} | Subject: {subject} | {body}");
+    /// <summary>The mails it would have sent.</summary>
+    public ConcurrentQueue<string> Mails { get; } = new();
+
+    public void SendMail(string to, string subject, string body)
+    {
+        string mail = $"[mail] To: {to} | Subject: {subject} | {body}";
+        Mails.Enqueue(mail);
+        Console.WriteLine(mail);
+    }
 
     private object CustomerLink(User user, string customerNumber) =>
         new { user.UserId, CustomerNumber = customerNumber, Customers.First(c => c.CustomerNumber == customerNumber).CustomerName };
