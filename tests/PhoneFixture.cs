@@ -57,6 +57,8 @@ namespace Tests
         {
             Fixture = fixture;
             Environment.SetEnvironmentVariable("GASTRACKER_FINGERPRINT", null);
+            while (Phone.Alert != null)
+                Phone.Answer(Phone.Alert.Cancel);
         }
 
         protected PhoneHost Phone => Fixture.Phone;

@@ -54,9 +54,27 @@ namespace Phone
             {
                 host.App = new App();
                 Application.Current = host.App;
+                // A renderer enables each element that it shows; until then a page holds back
+                // its alerts.
+                host.App.DescendantAdded += (sender, e) => EnablePlatform(e.Element);
+                host.App.ModalPushing += (sender, e) => EnablePlatform(e.Modal);
+                host.App.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName == nameof(Application.MainPage))
+                        EnablePlatform(host.App.MainPage);
+                };
+                EnablePlatform(host.App.MainPage);
                 host.App.SendStart();
             });
             return host;
+        }
+
+        private static void EnablePlatform(Element element)
+        {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
+            foreach (var child in ((IElementController)element).LogicalChildren)
+                EnablePlatform(child);
         }
 
         /// <summary>Runs the action on the UI thread, then waits until the app falls idle: nothing
@@ -66,7 +84,6 @@ namespace Phone
             Exception error = null;
             mUi.Post(() =>
             {
-                Alert = null;
                 try
                 {
                     action();
@@ -88,6 +105,7 @@ namespace Phone
             choice = choice.Trim();
             bool accept = alert.Accept != null &&
                 (choice == "1" || string.Equals(choice, alert.Accept, StringComparison.OrdinalIgnoreCase));
+            Alert = null;
             Run(() => alert.Arguments.SetResult(accept));
         }
 
