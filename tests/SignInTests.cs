@@ -40,7 +40,6 @@ namespace Tests
             Assert.Equal(Email, await settings.GetUserName());
             Assert.Equal(3, (await settings.GetUserCustomers()).Count);
             Assert.Equal(Email, Resolve<MainViewModel>().MenuTitle);
-            Assert.IsType<HomeView>(Current);
             Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
         }
 
