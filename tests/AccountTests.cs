@@ -19,8 +19,7 @@ namespace Tests
         /// <summary>Opens the sign-in screen with no fingerprint credentials saved.</summary>
         private void SignInScreenWithoutFingerprintCredentials()
         {
-            if (!(Current.BindingContext is LoginViewModel))
-                SignOut();
+            OpenSignIn();
             var settings = (SettingsService)Resolve<ISettingsService>();
             settings.RemoveFingerprintUserName();
             settings.RemoveFingerprintUserPassword();
@@ -50,7 +49,7 @@ namespace Tests
         }
 
         [Fact]
-        public void FingerprintMistakesShowTheirMessages()
+        public async Task FingerprintMistakesShowTheirMessages()
         {
             SignInScreenWithoutFingerprintCredentials();
             Fill("", "");
@@ -66,14 +65,13 @@ namespace Tests
             Assert.Equal("Fingerprint not recognised", AlertAnswered("OK"));
 
             Assert.IsType<LoginView>(Current);
-            Assert.Null(Resolve<ISettingsService>().GetFingerprintUserName().Result);
+            Assert.Null(await Resolve<ISettingsService>().GetFingerprintUserName());
         }
 
         [Fact]
         public void RegisterCreatesTheAccountThenGoesBackToSignIn()
         {
-            if (!(Current.BindingContext is LoginViewModel))
-                SignOut();
+            OpenSignIn();
             Tap(mLogin.RegisterCommand);
             var register = Assert.IsType<RegisterViewModel>(Current.BindingContext);
             string email = $"new-{Guid.NewGuid():N}@example.com";
@@ -134,8 +132,7 @@ namespace Tests
         [Fact]
         public void ForgotPasswordSendsTheResetMailAndGoesBack()
         {
-            if (!(Current.BindingContext is LoginViewModel))
-                SignOut();
+            OpenSignIn();
             Tap(mLogin.ForgotPasswordCommand);
             var forgot = Assert.IsType<ForgotPasswordViewModel>(Current.BindingContext);
 

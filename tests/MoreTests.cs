@@ -13,14 +13,7 @@ namespace Tests
     {
         public MoreTests(PhoneFixture fixture) : base(fixture)
         {
-            if (Resolve<ISettingsService>().GetAccessToken().Result == null || Current is LoginView)
-                SignIn();
-        }
-
-        private void Open(int menuEntry)
-        {
-            var main = Resolve<MainViewModel>();
-            Tap(main.ItemTappedCommand, main.MenuList[menuEntry]);
+            EnsureSignedIn();
         }
 
         [Fact]

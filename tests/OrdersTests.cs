@@ -17,14 +17,7 @@ namespace Tests
 
         public OrdersTests(PhoneFixture fixture) : base(fixture)
         {
-            if (Resolve<ISettingsService>().GetAccessToken().Result == null || Current is LoginView)
-                SignIn();
-        }
-
-        private void Open(int menuEntry)
-        {
-            var main = Resolve<MainViewModel>();
-            Tap(main.ItemTappedCommand, main.MenuList[menuEntry]);
+            EnsureSignedIn();
         }
 
         /// <summary>Home on today's orders.</summary>

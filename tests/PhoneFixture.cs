@@ -1,3 +1,4 @@
+using com.draravo.mobile.gastracker.Services.Interfaces;
 using com.draravo.mobile.gastracker.ViewModels;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.Hosting;
@@ -79,18 +80,33 @@ namespace Tests
             return message;
         }
 
-        /// <summary>Signs out through the menu's Logout entry, which opens the sign-in screen.</summary>
-        protected void SignOut()
+        /// <summary>Opens a menu entry: 0 Home, 1 Deliveries, 2 Link Account, 3 About, 4 Logout.</summary>
+        protected void Open(int menuEntry)
         {
             var main = Resolve<MainViewModel>();
-            Tap(main.ItemTappedCommand, main.MenuList.Last());
+            Tap(main.ItemTappedCommand, main.MenuList[menuEntry]);
+        }
+
+        protected void EnsureSignedIn()
+        {
+            if (Resolve<ISettingsService>().GetAccessToken().Result == null || Current.BindingContext is LoginViewModel)
+                SignIn();
+        }
+
+        /// <summary>Signs out through the menu's Logout entry, which opens the sign-in screen.</summary>
+        protected void SignOut() => Open(4);
+
+        /// <summary>Opens the sign-in screen, signing out, unless it is showing.</summary>
+        protected void OpenSignIn()
+        {
+            if (!(Current.BindingContext is LoginViewModel))
+                SignOut();
         }
 
         /// <summary>Signs in on the sign-in screen, opening it first if it is not showing.</summary>
         protected void SignIn(string email = Email, string password = Password)
         {
-            if (!(Current.BindingContext is LoginViewModel))
-                SignOut();
+            OpenSignIn();
             var login = Resolve<LoginViewModel>();
             Phone.Run(() =>
             {

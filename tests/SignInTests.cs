@@ -34,6 +34,9 @@ namespace Tests
         public async Task SignInStoresTheSessionAndGoesHome()
         {
             SignIn();
+            Open(0);
+            SignOut();
+            SignIn();
 
             var settings = Resolve<ISettingsService>();
             Assert.Equal("u-1001", (await settings.GetAccessToken()).UserId);
@@ -41,6 +44,7 @@ namespace Tests
             Assert.Equal(3, (await settings.GetUserCustomers()).Count);
             Assert.Equal(Email, Resolve<MainViewModel>().MenuTitle);
             Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
+            Assert.IsType<HomeView>(Current);
         }
 
         [Fact]
@@ -69,21 +73,20 @@ namespace Tests
         }
 
         [Fact]
-        public void MenuOpensEachScreenAndLogoutClearsTheSettings()
+        public async Task MenuOpensEachScreenAndLogoutClearsTheSettings()
         {
             SignIn();
-            var main = Resolve<MainViewModel>();
             var screens = new[] { typeof(HomeView), typeof(DeliveriesView), typeof(LinkAccountView), typeof(AboutView) };
             for (int i = 0; i < screens.Length; i++)
             {
-                Tap(main.ItemTappedCommand, main.MenuList[i]);
+                Open(i);
                 Assert.IsType(screens[i], Current);
             }
 
             SignOut();
             Assert.IsType<LoginView>(Current);
-            Assert.Null(Resolve<ISettingsService>().GetAccessToken().Result);
-            Assert.Null(Resolve<ISettingsService>().GetUserName().Result);
+            Assert.Null(await Resolve<ISettingsService>().GetAccessToken());
+            Assert.Null(await Resolve<ISettingsService>().GetUserName());
         }
     }
 }
