@@ -85,8 +85,6 @@ namespace Xamarin.Essentials
 
         public static DevicePlatform Android { get; } = new DevicePlatform("Android");
 
-        public static DevicePlatform iOS { get; } = new DevicePlatform("iOS");
-
         public static DevicePlatform Create(string name) => new DevicePlatform(name);
 
         public bool Equals(DevicePlatform other) => string.Equals(mName, other.mName, StringComparison.Ordinal);
