@@ -17,11 +17,17 @@ namespace Tests
         }
 
         [Fact]
-        public void LinkAccountListsLinksAndRemovesCustomers()
+        public async Task LinkAccountListsLinksAndRemovesCustomers()
         {
             Open(2);
             var link = Assert.IsType<LinkAccountViewModel>(Current.BindingContext);
             Assert.Equal(new[] { "10001", "10002", "10003" }, link.Customers.Select(c => c.CustomerNumber));
+
+            // A user with no customer yet signs in; the app returns to Link Account.
+            string email = $"link-{Guid.NewGuid():N}@example.com";
+            await Resolve<IAccustarClientService>().RegisterAccount(email, "Orchard2026", "Kim", "Lee", "Lee Farms");
+            SignIn(email, "Orchard2026");
+            Assert.Empty(link.Customers);
 
             string Link(string order, string customer)
             {
@@ -39,18 +45,26 @@ namespace Tests
             }
 
             Assert.Equal(AppResources.LinkAccount_ErrorMsg_AddCustomer, Link("700101", "10004"));
-            Assert.Equal(3, link.Customers.Count);
+            Assert.Empty(link.Customers);
             Assert.Equal(AppResources.LinkAccount_Success_AddCustomer, Link("700401", "10004"));
-            Assert.Equal("SUNRISE BAKERY", link.Customers.Last().CustomerName);
+            Assert.Equal("SUNRISE BAKERY", Assert.Single(link.Customers).CustomerName);
 
-            var added = link.Customers.Last();
+            // Home reads the saved list: with a customer linked it asks nothing.
+            Open(0);
+            Assert.Null(Phone.Alert);
+            Assert.IsType<HomeView>(Current);
+
+            Open(2);
+            var added = link.Customers.Single();
             Tap(link.RemoveCustomerCommand, added);
             Assert.Equal(string.Format(AppResources.LinkAccount_QuestionCanDelete, "10004", "SUNRISE BAKERY"), AlertAnswered("No"));
-            Assert.Equal(4, link.Customers.Count);
+            Assert.Single(link.Customers);
             Tap(link.RemoveCustomerCommand, added);
             AlertAnswered("Yes");
-            Assert.Equal(3, link.Customers.Count);
-            Assert.DoesNotContain("10004", Fixture.Store.FindUser(Email).Customers);
+            Assert.Empty(link.Customers);
+            Assert.Empty(await Resolve<ISettingsService>().GetUserCustomers());
+            Assert.Empty(Fixture.Store.FindUser(email).Customers);
+            SignIn();
         }
 
         [Fact]

@@ -80,6 +80,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
                         {
                             Customers.Add(customer);
                             RaisePropertyChanged("Customers");
+                            await mSettingsService.SetUserCustomers(new List<AccustarUserCustomers>(Customers));
 
                             OrderNumber = String.Empty;
                             CustomerNumber = String.Empty;
@@ -142,6 +143,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
 
                     Customers.Remove(customer);
                     RaisePropertyChanged("Customers");
+                    await mSettingsService.SetUserCustomers(new List<AccustarUserCustomers>(Customers));
                 }
                 catch (Exception e)
                 {
