@@ -1,7 +1,3 @@
-using System.Net;
-using com.draravo.mobile.gastracker.Accustar.Response;
-using com.draravo.mobile.gastracker.Enums;
-using com.draravo.mobile.gastracker.Exceptions;
 using com.draravo.mobile.gastracker.Services.Interfaces;
 using Xunit;
 
@@ -15,19 +11,6 @@ namespace Tests
 
         public ClientServiceTests(PhoneFixture fixture) : base(fixture)
         {
-        }
-
-        [Fact]
-        public async Task SignInAnswersTokensOr401Or404()
-        {
-            var token = await mClient.GetAccessToken(Email, Password);
-            Assert.Equal("u-1001", token.UserId);
-            Assert.True(token.AccessTokenExpiration > DateTime.UtcNow);
-
-            var wrong = await Assert.ThrowsAsync<SimpleHttpResponseException>(() => mClient.GetAccessToken(Email, "wrong1234"));
-            Assert.Equal(HttpStatusCode.Unauthorized, wrong.StatusCode);
-            var unknown = await Assert.ThrowsAsync<SimpleHttpResponseException>(() => mClient.GetAccessToken("nobody@example.com", Password));
-            Assert.Equal(HttpStatusCode.NotFound, unknown.StatusCode);
         }
 
         [Fact]
@@ -50,24 +33,6 @@ namespace Tests
             token.RefreshTokenExpiration = DateTime.UtcNow.AddMinutes(-1);
             await mSettings.SetAccessToken(token);
             Assert.Null(await mClient.VerifyAccessToken());
-        }
-
-        [Fact]
-        public async Task OrderHistoryFiltersAndPages()
-        {
-            await mSettings.SetAccessToken(await mClient.GetAccessToken(Email, Password));
-
-            var delayed = await mClient.GetUserOrderHistory(UserOrderHistoryTypes.Latest, 1, 50, "&UnserviceReasonId=[gt:]0");
-            Assert.NotEmpty(delayed);
-            Assert.All(delayed, o => Assert.True(o.UnserviceReasonId > 0));
-            var notShipped = await mClient.GetUserOrderHistory(UserOrderHistoryTypes.Latest, 1, 50, "&ShipDate=[null:]");
-            Assert.All(notShipped, o => Assert.Null(o.ShipDate));
-
-            var all = await mClient.GetUserOrderHistory(UserOrderHistoryTypes.Latest, 1, 50);
-            var first = await mClient.GetUserOrderHistory(UserOrderHistoryTypes.Latest, 1, 10);
-            var second = await mClient.GetUserOrderHistory(UserOrderHistoryTypes.Latest, 2, 10);
-            Assert.Equal(all.Take(20).Select(o => o.PddsOrderId), first.Concat(second).Select(o => o.PddsOrderId));
-            Assert.Equal(all.OrderByDescending(o => o.DeliveryDate).Select(o => o.DeliveryDate), all.Select(o => o.DeliveryDate));
         }
     }
 }

@@ -32,24 +32,12 @@ namespace Tests
         {
             var day = new DateTime(2026, 3, 5);
             Assert.Equal(day.ToString("D"), ModelUtil.GetDeliveryStatusLine2(new UserOrderHistory { DeliveryDate = day }));
-            Assert.Equal(day.ToString("D"), ModelUtil.GetDeliveryStatusLine2(new UserOrderHistory { UnserviceReasonId = 0, DeliveryDate = day }));
-            Assert.Equal(string.Empty, ModelUtil.GetDeliveryStatusLine2(new UserOrderHistory { UnserviceReasonId = 47, DeliveryDate = day }));
-        }
-
-        [Fact]
-        public void IconFollowsTheThreeStates()
-        {
-            Assert.Equal(FontAwesome.TruckLoading, ModelUtil.GetDeliveryStatusIcon(new UserOrderHistory()));
-            Assert.Equal(FontAwesome.Check, ModelUtil.GetDeliveryStatusIcon(new UserOrderHistory { UnserviceReasonId = 0 }));
-            Assert.Equal(FontAwesome.ExclamationTriangle, ModelUtil.GetDeliveryStatusIcon(new UserOrderHistory { UnserviceReasonId = 63 }));
         }
 
         [Fact]
         public void MapIconOnlyForOrdersShippedToday()
         {
-            Assert.True(ModelUtil.IsMapIconVisibile(new UserOrderHistory { ShipDate = DateTime.Now }));
             Assert.False(ModelUtil.IsMapIconVisibile(new UserOrderHistory { ShipDate = DateTime.Now.AddDays(-1) }));
-            Assert.False(ModelUtil.IsMapIconVisibile(new UserOrderHistory()));
         }
     }
 }

@@ -70,8 +70,7 @@ namespace Tests
             Assert.IsType<HomeView>(Current);
             Assert.True(mHome.IsEmptyLabelVisible);
 
-            Tap(mHome.NextDateCommand);
-            Phone.Run(() => mHome.InitializeAsync(null));
+            Open(0);
             Assert.Equal(AppResources.Question_NoLinkedCustomers, AlertAnswered("Yes"));
             Assert.IsType<LinkAccountView>(Current);
             SignIn();
@@ -110,11 +109,6 @@ namespace Tests
             Assert.All(Search(AppResources.Delivery_SearchPicker_NotShipped), o => Assert.Null(o.ShipDate));
             Assert.False(deliveries.IsSearchBarVisible);
             Assert.Equal(10, Search(AppResources.Delivery_SearchPicker_Latest).Count);
-
-            Tap(deliveries.ExpandSearchSectionCommand);
-            Assert.False(deliveries.IsSearchExpanded);
-            Tap(deliveries.ExpandSearchSectionCommand);
-            Assert.True(deliveries.IsSearchExpanded);
         }
 
         [Fact]

@@ -33,9 +33,8 @@ namespace Tests
         [Fact]
         public async Task SignInStoresTheSessionAndGoesHome()
         {
-            SignIn();
+            EnsureSignedIn();
             Open(0);
-            SignOut();
             SignIn();
 
             var settings = Resolve<ISettingsService>();

@@ -18,7 +18,6 @@ namespace com.draravo.mobile.gastracker.Extensions
             }
 
             var content = await response.Content.ReadAsStringAsync();
-            response.Content?.Dispose();
 
             throw new SimpleHttpResponseException(response.StatusCode, content);
         }

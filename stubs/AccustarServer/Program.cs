@@ -73,12 +73,12 @@ public static class AccustarServer
         });
 
         app.MapGet("/api/users/{userId}/customers", (string userId, HttpContext context) =>
-            userId != Me(context).UserId ? Results.Forbid() : Results.Ok(store.CustomersOf(Me(context))));
+            userId != Me(context).UserId ? Results.StatusCode(StatusCodes.Status403Forbidden) : Results.Ok(store.CustomersOf(Me(context))));
 
         app.MapPost("/api/users/{userId}/customers", (string userId, LinkBody body, HttpContext context) =>
         {
             var user = Me(context);
-            if (userId != user.UserId) return Results.Forbid();
+            if (userId != user.UserId) return Results.StatusCode(StatusCodes.Status403Forbidden);
             if (user.Customers.Contains(body.CustomerNumber)) return Results.Conflict("That customer is already linked");
             var linked = store.Link(user, body.OrderNumber, body.CustomerNumber);
             return linked == null ? Results.NotFound("No such order for that customer") : Results.Ok(linked);
@@ -87,7 +87,7 @@ public static class AccustarServer
         app.MapDelete("/api/users/{userId}/customers/{customerNumber}", (string userId, string customerNumber, HttpContext context) =>
         {
             var user = Me(context);
-            if (userId != user.UserId) return Results.Forbid();
+            if (userId != user.UserId) return Results.StatusCode(StatusCodes.Status403Forbidden);
             lock (user) { return user.Customers.Remove(customerNumber) ? Results.NoContent() : Results.NotFound("That customer is not linked"); }
         });
 

@@ -74,10 +74,10 @@ namespace Xamarin.Essentials
 
         /// <summary>The version of the assembly that holds the running Application.</summary>
         public static string VersionString =>
-            Xamarin.Forms.Application.Current?.GetType().Assembly.GetName().Version?.ToString(3) ?? "1.0.0";
+            Xamarin.Forms.Application.Current?.GetType().Assembly.GetName().Version?.ToString(3);
     }
 
-    public readonly struct DevicePlatform : IEquatable<DevicePlatform>
+    public readonly struct DevicePlatform
     {
         private readonly string mName;
 
@@ -92,8 +92,6 @@ namespace Xamarin.Essentials
         public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
 
         public override int GetHashCode() => mName?.GetHashCode() ?? 0;
-
-        public override string ToString() => mName ?? string.Empty;
 
         public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
 
