@@ -84,8 +84,14 @@ namespace Tests
                 register.Password = "Orchard2026";
                 register.ConfirmPassword = "Orchard2026";
             });
-            Tap(register.RegisterCommand);
+            // Taps while the account is being registered send nothing more.
+            Phone.Run(() =>
+            {
+                for (int i = 0; i < 3; i++)
+                    register.RegisterCommand.Execute(null);
+            });
             Assert.Equal(AppResources.Register_SuccessMessage, AlertAnswered("OK"));
+            Assert.Null(Phone.Alert);
             Assert.IsType<LoginView>(Current);
             Assert.NotNull(Fixture.Store.FindUser(email));
 

@@ -47,7 +47,13 @@ namespace Tests
             Phone.Show();
             Assert.Equal(12, mHome.OrderHistory.Count);
 
-            Tap(mHome.PreviousDateCommand);
+            // A second tap while the day's orders load changes nothing.
+            Phone.Run(() =>
+            {
+                mHome.PreviousDateCommand.Execute(null);
+                mHome.PreviousDateCommand.Execute(null);
+            });
+            Assert.Equal(DateTime.Today.AddDays(-1), mHome.CurrentDate.Date);
             Assert.Equal(6, mHome.OrderHistory.Count);
             Assert.All(mHome.OrderHistory, o => Assert.Equal(DateTime.Today.AddDays(-1), o.DeliveryDate));
             Tap(mHome.NextDateCommand);
@@ -83,8 +89,15 @@ namespace Tests
             var deliveries = Assert.IsType<DeliveriesViewModel>(Current.BindingContext);
             Assert.Equal(new[] { "10001", "10002", "10003" }, deliveries.SearchDropDownList);
             Assert.Equal(10, deliveries.OrderHistory.Count);
-            Tap(deliveries.ItemAppearingCommand, deliveries.OrderHistory[7]);
+            // Rows that appear while the next page loads neither fetch a page nor skip one.
+            Phone.Run(() =>
+            {
+                foreach (var order in deliveries.OrderHistory.Skip(7).ToList())
+                    deliveries.ItemAppearingCommand.Execute(order);
+            });
             Assert.Equal(20, deliveries.OrderHistory.Count);
+            Tap(deliveries.ItemAppearingCommand, deliveries.OrderHistory[17]);
+            Assert.Equal(30, deliveries.OrderHistory.Select(o => o.PDDSOrderNumber).Distinct().Count());
             Assert.Equal(deliveries.OrderHistory.OrderByDescending(o => o.DeliveryDate).Select(o => o.DeliveryDate), deliveries.OrderHistory.Select(o => o.DeliveryDate));
 
             List<UserOrderHistory> Search(string option, Action input = null)

@@ -356,6 +356,8 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// <returns></returns>
         private async Task OnSearchCommand()
         {
+            // A search tapped while orders load is dropped, so the query and the list still match.
+            if (IsBusy) return;
             try
             {
                 // Every search starts again from page 1 with no filter. An option that matches no
@@ -435,8 +437,9 @@ namespace com.draravo.mobile.gastracker.ViewModels
             try
             {
                 // After a short or null page this stops, so scrolling to the end makes no more
-                // requests until a new load resets the flag.
-                if (mHasMoreItems)
+                // requests until a new load resets the flag. While a page loads, the rows that
+                // appear fetch nothing.
+                if (mHasMoreItems && !IsBusy)
                 {
                     int index = OrderHistory.IndexOf(order);
                     // Fetches the next page once the visible item is within
@@ -445,9 +448,6 @@ namespace com.draravo.mobile.gastracker.ViewModels
                     // and never triggers.
                     if ((OrderHistory.Count - GasTrackerSettings.OrdersLeftToGetNextPage) <= index)
                     {
-                        // The page number is raised before the load. If LoadOrders skips because
-                        // IsBusy is set, that page number is used up without its items being
-                        // fetched.
                         this.PageNumber += 1;
                         await LoadOrders(mFetchOrdersBy, PageNumber, ItemsPerPage, true, mQueryParams);
                     }
@@ -468,9 +468,11 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// </summary>
         private async Task LoadOrders(UserOrderHistoryTypes orderType,int pageNumber, int itemsPerPage, bool appendItems = false, string queryParams = "")
         {
+            // Any load that starts while another is running is dropped silently, not queued, and
+            // leaves IsBusy to the running load.
+            if (IsBusy) return;
             try
             {
-                // Any load that starts while another is running is dropped silently, not queued.
                 if (!IsBusy)
                 {
                     IsBusy = true;

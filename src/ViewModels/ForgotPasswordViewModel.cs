@@ -60,6 +60,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// <returns></returns>
         private async Task OnForgotPasswordCommand()
         {
+            if (IsBusy) return;
             try
             {
                 if (!IsBusy)

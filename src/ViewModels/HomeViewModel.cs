@@ -154,11 +154,12 @@ namespace com.draravo.mobile.gastracker.ViewModels
         {
             try
             {
-                if (mHasMoreItems)
+                if (mHasMoreItems && !IsBusy)
                 {
                     int index = OrderHistory.IndexOf(order);
                     // Same rule as the deliveries page: when the visible item is within
                     // OrdersLeftToGetNextPage of the end, the next page loads and is appended.
+                    // While a page loads, the rows that appear fetch nothing.
                     if ((OrderHistory.Count - GasTrackerSettings.OrdersLeftToGetNextPage) <= index)
                     {
                         this.PageNumber += 1;
@@ -178,7 +179,9 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// <returns></returns>
         private async Task OnPreviousDateCommand()
         {
-            // Changing the day always restarts at page 1 and replaces the list.
+            // Changing the day always restarts at page 1 and replaces the list. A tap while
+            // orders load is dropped, so the day shown and the list still match.
+            if (IsBusy) return;
             this.CurrentDate = CurrentDate.AddDays(-1);
             PageNumber = 1;
             await LoadOrders(PageNumber, ItemsPerPage);
@@ -190,6 +193,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// <returns></returns>
         private async Task OnNextDateCommand()
         {
+            if (IsBusy) return;
             this.CurrentDate = CurrentDate.AddDays(1);
             PageNumber = 1;
             await LoadOrders(PageNumber, ItemsPerPage);
@@ -265,6 +269,8 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// </summary>
         private async Task LoadOrders(int pageNumber, int itemsPerPage, bool appendItems = false)
         {
+            // A load that starts while another is running is dropped, and leaves IsBusy to it.
+            if (IsBusy) return;
             try
             {
                 if (!IsBusy)

@@ -88,6 +88,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
         /// </summary>
         private async Task OnRegisterCommand()
         {
+            if (IsBusy) return;
             try
             {
                 if (!IsBusy)
