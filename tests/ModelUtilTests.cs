@@ -37,7 +37,7 @@ namespace Tests
         [Fact]
         public void MapIconOnlyForOrdersShippedToday()
         {
-            Assert.False(ModelUtil.IsMapIconVisibile(new UserOrderHistory { ShipDate = DateTime.Now.AddDays(-1) }));
+            Assert.False(ModelUtil.IsMapIconVisible(new UserOrderHistory { ShipDate = DateTime.Now.AddDays(-1) }));
         }
     }
 }

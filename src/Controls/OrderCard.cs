@@ -47,9 +47,9 @@ namespace com.draravo.mobile.gastracker.Controls
                     ctrl.ShowMapCommandParameter = orderHistoryItem;
                     ctrl.ShowSignatureCommandParameter = orderHistoryItem;
 
-                    // Map icon visibility comes straight from the item's IsMapIconVisibile flag
+                    // Map icon visibility comes straight from the item's IsMapIconVisible flag
                     // and is not derived here.
-                    ctrl.IsMapIconVisible = orderHistoryItem.IsMapIconVisibile;
+                    ctrl.IsMapIconVisible = orderHistoryItem.IsMapIconVisible;
                 }
             });
 
@@ -146,7 +146,7 @@ namespace com.draravo.mobile.gastracker.Controls
             {
                 if (b is OrderCard ctrl)
                 {
-                    ctrl.lblCustomrNumber.Text = n as string;
+                    ctrl.lblCustomerNumber.Text = n as string;
                 }
             });
 

@@ -135,7 +135,7 @@ namespace com.draravo.mobile.gastracker.Util
         /// <summary>
         /// The map icon shows only for orders shipped on today's local date.
         /// </summary>
-        public static bool IsMapIconVisibile(UserOrderHistory order)
+        public static bool IsMapIconVisible(UserOrderHistory order)
         {
             bool isVisible = true;
             if (!order.ShipDate.HasValue || order.ShipDate.Value.Date != DateTime.Now.Date)

@@ -38,6 +38,6 @@ namespace com.draravo.mobile.gastracker.Accustar.Models
 
         public Color DeliveryStatusIconColor => ModelUtil.GetDeliveryStatusIconColor(this);
 
-        public bool IsMapIconVisibile => ModelUtil.IsMapIconVisibile(this);
+        public bool IsMapIconVisible => ModelUtil.IsMapIconVisible(this);
     }
 }
