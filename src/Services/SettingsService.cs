@@ -164,9 +164,7 @@ namespace com.draravo.mobile.gastracker.Services
         public async Task<string> GetFingerprintUserName()
         {
             // Null when no fingerprint user name has been saved.
-            string userName = await SecureStorage.GetAsync(FingerprintUserNameKey);
-
-            return userName;
+            return await SecureStorage.GetAsync(FingerprintUserNameKey);
         }
 
         /// <summary>
@@ -174,9 +172,7 @@ namespace com.draravo.mobile.gastracker.Services
         /// </summary>
         public async Task<string> GetFingerprintUserPassword()
         {
-            string userName = await SecureStorage.GetAsync(FingerprintUserPasswordKey);
-
-            return userName;
+            return await SecureStorage.GetAsync(FingerprintUserPasswordKey);
         }
 
         /// <summary>
@@ -202,9 +198,7 @@ namespace com.draravo.mobile.gastracker.Services
         public async Task<string> GetUserName()
         {
             // Null when no user name has been saved or after RemoveAll.
-            string userName = await SecureStorage.GetAsync(UserNameKey);
-
-            return userName;
+            return await SecureStorage.GetAsync(UserNameKey);
         }
 
         #endregion Methods
