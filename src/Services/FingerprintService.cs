@@ -18,15 +18,15 @@ namespace com.draravo.mobile.gastracker.Services
             return await CrossFingerprint.Current.GetAvailabilityAsync();
         }
 
-        public async Task<FingerprintAuthenticationResult> AuthenticateFingerprintAsync(AuthenticationRequestConfiguration config, CancellationTokenSource cancellationToken = null)
+        public async Task<FingerprintAuthenticationResult> AuthenticateFingerprintAsync(AuthenticationRequestConfiguration config, CancellationTokenSource cancellationTokenSource = null)
         {
             FingerprintAuthenticationResult result = null;
             try
             {
                 // Without a caller source, the prompt is cancelled after
                 // GasTrackerSettings.FingerPrintTimeOut.
-                cancellationToken = cancellationToken ?? new CancellationTokenSource(GasTrackerSettings.FingerPrintTimeOut);
-                result = await CrossFingerprint.Current.AuthenticateAsync(config, cancellationToken.Token);
+                cancellationTokenSource = cancellationTokenSource ?? new CancellationTokenSource(GasTrackerSettings.FingerPrintTimeOut);
+                result = await CrossFingerprint.Current.AuthenticateAsync(config, cancellationTokenSource.Token);
             }
             catch (Exception ex)
             {

@@ -6,6 +6,6 @@ namespace com.draravo.mobile.gastracker.Services.Interfaces
 {
     public interface IFingerprintService
     {
-        Task<FingerprintAuthenticationResult> AuthenticateFingerprintAsync(AuthenticationRequestConfiguration config, CancellationTokenSource cancellationToken = null);
+        Task<FingerprintAuthenticationResult> AuthenticateFingerprintAsync(AuthenticationRequestConfiguration config, CancellationTokenSource cancellationTokenSource = null);
     }
 }
