@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Reflection;
 using System.Threading.Tasks;
+using com.draravo.mobile.gastracker.Accustar.Response;
 using com.draravo.mobile.gastracker.Core;
 using com.draravo.mobile.gastracker.ViewModels;
 using com.draravo.mobile.gastracker.Views;
@@ -33,7 +34,7 @@ namespace com.draravo.mobile.gastracker.Services
             await (Application.Current.MainPage.BindingContext as MainViewModel).InitializeAsync(null);
 
             // Check if logged in already
-            com.draravo.mobile.gastracker.Accustar.Response.Token_Response accessToken = null;
+            Token_Response accessToken = null;
             try
             {
                 // A network failure during refresh leaves accessToken null, sending the user to

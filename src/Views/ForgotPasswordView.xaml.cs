@@ -1,6 +1,5 @@
 namespace com.draravo.mobile.gastracker.Views
 {
-    using System.CodeDom.Compiler;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,10 @@
+using System.ComponentModel;
+using Xamarin.Forms;
+
 namespace com.draravo.mobile.gastracker.Views
 {
-    [System.ComponentModel.DesignTimeVisible(false)]
-    public partial class MenuView : global::Xamarin.Forms.ContentPage
+    [DesignTimeVisible(false)]
+    public partial class MenuView : ContentPage
     {
         public MenuView()
         {
