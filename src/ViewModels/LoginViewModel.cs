@@ -71,7 +71,7 @@ namespace com.draravo.mobile.gastracker.ViewModels
                         
                         var accessToken = await GetAccessToken(Email, Password);
                         // GetAccessToken returns null after it has already shown its own alert.
-                        // CompleteLogin then stores that null token and stays on this page.
+                        // CompleteLogin then keeps any stored token and stays on this page.
                         await CompleteLogin(accessToken, Email);
                     }
                     catch (Exception e)
@@ -303,9 +303,9 @@ namespace com.draravo.mobile.gastracker.ViewModels
 
 
         /// <summary>
-        /// Token and username are written even when the token is null, which overwrites any
-        /// previous token with null. Customers, menu title, form clearing and navigating back
-        /// happen only for a real token.
+        /// The username is written even when the token is null; a null token is not stored and
+        /// leaves any previous one in place. Customers, menu title, form clearing and navigating
+        /// back happen only for a real token.
         /// </summary>
         private async Task CompleteLogin(Token_Response accessToken, String email)
         {

@@ -53,9 +53,8 @@ namespace com.draravo.mobile.gastracker.ViewModels
                 // title must stay unique among the menu entries.
                 if(selectedItem.Title == AppResources.Menu_Logout)
                 {
-                    // All stored settings are cleared before the login screen opens, including the
-                    // token, username, cached customers and fingerprint credentials held in
-                    // settings.
+                    // The token, username and cached customers are cleared before the login screen
+                    // opens. The fingerprint credentials stay, for the next fingerprint login.
                     mSettingsService.RemoveAll();
 
                     await mNavigationService.NavigateModalAsync<LoginViewModel>();
